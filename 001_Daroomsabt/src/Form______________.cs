@@ -154,9 +154,10 @@ namespace Daroo.m_sabt
             {
                 // Cell 0 holds the code and cell 1 the name, matching the column order added in
                 // InitializeComponent. Clicking the blank row gives a null value and the handler
-                // silently stops.
-                this.textBox_name.Text = this.dataGridView1.CurrentRow.Cells[1].Value.ToString();
+                // silently stops. The code is read first: setting the name re-runs the name filter,
+                // which can make another group the current row.
                 this.textBox_code.Text = this.dataGridView1.CurrentRow.Cells[0].Value.ToString();
+                this.textBox_name.Text = this.dataGridView1.CurrentRow.Cells[1].Value.ToString();
                 // A picked row can only be edited or deleted. The new-entry button turns insert
                 // back on.
                 this.button_sabt.Enabled = false;
@@ -187,13 +188,15 @@ namespace Daroo.m_sabt
             {
                 int num;
                 int num2 = 0;
+                // Clear re-runs the name filter with empty text, so the scan below sees every group
+                // and not only those matching a picked name.
+                this.textBox_name.Clear();
+                this.textBox_name.Focus();
                 int num3 = this.dataGridView1.Rows.Count;
                 for(num = 0; num <= (num3 - 2); num++)
                 {
                     num2 = int.Parse(this.dataGridView1.Rows[num].Cells[0].Value.ToString());
                 }
-                this.textBox_name.Clear();
-                this.textBox_name.Focus();
                 num2++;
                 this.textBox_code.Text = num2.ToString();
                 this.code_group = num2;
@@ -214,8 +217,10 @@ namespace Daroo.m_sabt
             try
             {
                 // The grid must be filled before the scan below, or only the blank row is seen and
-                // the code becomes 1.
+                // the code becomes 1. It is bound once the rows are there: under Mono a grid bound to
+                // an empty list moves onto its blank row when the first rows arrive and never lists them.
                 this.table_group_kalaTableAdapter.Fill(this.dataSet_daroo.Table_group_kala);
+                this.dataGridView1.DataSource = this.tablegroupkalaBindingSource;
                 int num;
                 int num2 = 0;
                 int num3 = this.dataGridView1.Rows.Count;
@@ -243,7 +248,7 @@ namespace Daroo.m_sabt
                 {
                     SelectCommand = new SqlCommand
                     {
-                        Connection = new SqlConnection(@"Data Source=.\SQLEXPRESS;AttachDbFilename=c:\new1\dr\dr\dr\DataBase\Database_daroo.mdf;Integrated Security=True;User Instance=True"),
+                        Connection = new SqlConnection(Properties.Settings.Default.Database_darooConnectionString),
                         CommandText = "SELECT * FROM Table_group_kala where name like  N'%' + @name + N'%'"
                     }
                 };
@@ -393,7 +398,6 @@ namespace Daroo.m_sabt
             this.dataGridView1.AutoGenerateColumns = false;
             this.dataGridView1.BackgroundColor = SystemColors.ButtonHighlight;
             this.dataGridView1.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            this.dataGridView1.DataSource = this.tablegroupkalaBindingSource;
             this.dataGridView1.Location = new Point(6, 0x69);
             this.dataGridView1.Name = "dataGridView1";
             this.dataGridView1.SelectionMode = DataGridViewSelectionMode.FullRowSelect;

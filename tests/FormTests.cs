@@ -108,6 +108,7 @@ namespace Daroo.Tests
             Assert.Equal(new string[] { "آیا نام گروه ویرایش شود ؟", "نام گروه با موفقیت ویرایش شد" }, this.shown);
             Assert.Equal(new string[] { "1:مسکن قوی", "2:شربت", "5:ویتامین" }, this.Groups());
             Assert.Equal(this.Groups(), this.Grid());
+            Assert.Equal("6", this.Field<TextBox>("textBox_code").Text);
         }
 
         [Fact]
@@ -119,8 +120,7 @@ namespace Daroo.Tests
             Assert.Equal(new string[] { "آیا این گروه حذف شود ؟", "نام گروه با موفقیت حذف شد" }, this.shown);
             Assert.Equal(new string[] { "1:مسکن قوی", "5:ویتامین" }, this.Groups());
             Assert.Equal(this.Groups(), this.Grid());
-            // The code is read from the grid as the pick left it, filtered to the picked name.
-            Assert.Equal("3", this.Field<TextBox>("textBox_code").Text);
+            Assert.Equal("6", this.Field<TextBox>("textBox_code").Text);
         }
 
         [Fact]

@@ -47,6 +47,9 @@ namespace Daroo.m_sabt
                 {
                     this.table_group_kalaTableAdapter.DeleteQuery(Convert.ToInt32(this.textBox_code.Text));
                     MessageBox.Show("نام گروه با موفقیت حذف شد");
+                    // Clear re-runs the name filter with empty text, so the scan below sees every
+                    // group and not only those matching the picked name.
+                    this.textBox_name.Clear();
                     int num = 0;
                     int num3 = this.dataGridView1.Rows.Count;
                     // Rows 0 to Count-2 are scanned so the grid's trailing blank new-entry row is
@@ -59,8 +62,6 @@ namespace Daroo.m_sabt
                     }
                     num++;
                     this.textBox_code.Text = num.ToString();
-                    // The next code was read from the grid before this reload, and before Clear
-                    // re-runs the name filter.
                     this.table_group_kalaTableAdapter.Fill(this.dataSet_daroo.Table_group_kala);
                     this.textBox_name.Clear();
                     this.textBox_name.Focus();
@@ -90,6 +91,7 @@ namespace Daroo.m_sabt
                         // is the one last picked in the grid.
                         this.table_group_kalaTableAdapter.UpdateQuery(this.textBox_name.Text, Convert.ToInt32(this.textBox_code.Text), Convert.ToInt32(this.textBox_code.Text));
                         MessageBox.Show("نام گروه با موفقیت ویرایش شد");
+                        this.textBox_name.Clear();
                         int num = 0;
                         int num3 = this.dataGridView1.Rows.Count;
                         for(num2 = 0; num2 <= (num3 - 2); num2++)

@@ -128,7 +128,7 @@ namespace Daroo.Tests
         {
             this.Open();
             this.ClickRow(0);
-            this.Field<Button>("button1").PerformClick();
+            this.Field<Button>("button_new").PerformClick();
             Assert.Equal("6", this.Field<TextBox>("textBox_code").Text);
             Assert.Equal("", this.Field<TextBox>("textBox_name").Text);
             Assert.True(this.Field<Button>("button_sabt").Enabled);

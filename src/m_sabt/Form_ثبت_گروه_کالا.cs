@@ -15,12 +15,12 @@ namespace Daroo.m_sabt
         private DataSet_daroo dataSet_daroo;
         private DataGridView dataGridView1;
         private GroupBox groupBox1;
-        private Button button1;
+        private Button button_new;
         private Button button_close;
         private Button button_del;
         private Button button_edit;
         private Button button_sabt;
-        private Label label2;
+        private Label label_name;
         private Label label_code;
         private TextBox textBox_code;
         private TextBox textBox_name;
@@ -169,7 +169,7 @@ namespace Daroo.m_sabt
                 // A blank code switches the form back to new-entry mode.
                 if (this.textBox_code.Text.Trim().ToString() == "")
                 {
-                    this.button1_Click(sender, e);
+                    this.button_new_Click(sender, e);
                 }
             }
             catch
@@ -184,7 +184,7 @@ namespace Daroo.m_sabt
         /// <summary>
         /// Shows the next code and leaves only insert enabled, the reverse of picking a row.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void button_new_Click(object sender, EventArgs e)
         {
             try
             {
@@ -283,10 +283,10 @@ namespace Daroo.m_sabt
             DataGridViewCellStyle style2 = new DataGridViewCellStyle();
             this.label_code = new Label();
             this.textBox_name = new TextBox();
-            this.label2 = new Label();
+            this.label_name = new Label();
             this.textBox_code = new TextBox();
             this.groupBox1 = new GroupBox();
-            this.button1 = new Button();
+            this.button_new = new Button();
             this.button_close = new Button();
             this.button_del = new Button();
             this.button_edit = new Button();
@@ -316,14 +316,14 @@ namespace Daroo.m_sabt
             this.textBox_name.Size = new Size(0x147, 21);
             this.textBox_name.TabIndex = 1;
             this.textBox_name.TextChanged += new EventHandler(this.textBox_name_TextChanged);
-            this.label2.AutoSize = true;
-            this.label2.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.label2.Location = new Point(0x156, 0x31);
-            this.label2.Name = "label2";
-            this.label2.RightToLeft = RightToLeft.No;
-            this.label2.Size = new Size(0x35, 13);
-            this.label2.TabIndex = 2;
-            this.label2.Text = ": نام گروه ";
+            this.label_name.AutoSize = true;
+            this.label_name.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+            this.label_name.Location = new Point(0x156, 0x31);
+            this.label_name.Name = "label_name";
+            this.label_name.RightToLeft = RightToLeft.No;
+            this.label_name.Size = new Size(0x35, 13);
+            this.label_name.TabIndex = 2;
+            this.label_name.Text = ": نام گروه ";
             this.textBox_code.BackColor = Color.FromArgb(0xff, 0xff, 0x80);
             this.textBox_code.Enabled = false;
             this.textBox_code.Font = new Font("Tahoma", 8.25f, FontStyle.Bold, GraphicsUnit.Point, 0);
@@ -334,7 +334,7 @@ namespace Daroo.m_sabt
             this.textBox_code.Size = new Size(0x52, 21);
             this.textBox_code.TabIndex = 0;
             this.textBox_code.TextAlign = HorizontalAlignment.Center;
-            this.groupBox1.Controls.Add(this.button1);
+            this.groupBox1.Controls.Add(this.button_new);
             this.groupBox1.Controls.Add(this.button_close);
             this.groupBox1.Controls.Add(this.button_del);
             this.groupBox1.Controls.Add(this.button_edit);
@@ -342,7 +342,7 @@ namespace Daroo.m_sabt
             this.groupBox1.Controls.Add(this.dataGridView1);
             this.groupBox1.Controls.Add(this.textBox_code);
             this.groupBox1.Controls.Add(this.label_code);
-            this.groupBox1.Controls.Add(this.label2);
+            this.groupBox1.Controls.Add(this.label_name);
             this.groupBox1.Controls.Add(this.textBox_name);
             this.groupBox1.Font = new Font("Tahoma", 8.25f);
             this.groupBox1.Location = new Point(5, 5);
@@ -352,13 +352,13 @@ namespace Daroo.m_sabt
             this.groupBox1.TabIndex = 4;
             this.groupBox1.TabStop = false;
             this.groupBox1.Text = "   ثبت گروه کالا   ";
-            this.button1.Location = new Point(0x5e, 0x45);
-            this.button1.Name = "button1";
-            this.button1.Size = new Size(0x4b, 30);
-            this.button1.TabIndex = 7;
-            this.button1.Text = "جدید";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new EventHandler(this.button1_Click);
+            this.button_new.Location = new Point(0x5e, 0x45);
+            this.button_new.Name = "button_new";
+            this.button_new.Size = new Size(0x4b, 30);
+            this.button_new.TabIndex = 7;
+            this.button_new.Text = "جدید";
+            this.button_new.UseVisualStyleBackColor = true;
+            this.button_new.Click += new EventHandler(this.button_new_Click);
             this.button_close.DialogResult = DialogResult.Cancel;
             this.button_close.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.button_close.Location = new Point(9, 0x45);

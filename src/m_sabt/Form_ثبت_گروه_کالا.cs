@@ -40,7 +40,6 @@ namespace Daroo.m_sabt
 
         private void button_del_Click(object sender, EventArgs e)
         {
-            int num2;
             try
             {
                 if (MessageBox.Show("آیا این گروه حذف شود ؟", "توجــــه", MessageBoxButtons.OKCancel) == DialogResult.OK)
@@ -50,18 +49,18 @@ namespace Daroo.m_sabt
                     // Clear re-runs the name filter with empty text, so the scan below sees every
                     // group and not only those matching the picked name.
                     this.textBox_name.Clear();
-                    int num = 0;
-                    int num3 = this.dataGridView1.Rows.Count;
+                    int code = 0;
+                    int rowCount = this.dataGridView1.Rows.Count;
                     // Rows 0 to Count-2 are scanned so the grid's trailing blank new-entry row is
                     // skipped. The next code is the last shown row's code plus one, not the
                     // largest. With codes 1, 2, 5 the count is 4, the loop ends on 5 and the code
                     // becomes 6. With no groups only the blank row exists, so the code becomes 1.
-                    for(num2 = 0; num2 <= (num3 - 2); num2++)
+                    for (int i = 0; i <= rowCount - 2; i++)
                     {
-                        num = int.Parse(this.dataGridView1.Rows[num2].Cells[0].Value.ToString());
+                        code = int.Parse(this.dataGridView1.Rows[i].Cells[0].Value.ToString());
                     }
-                    num++;
-                    this.textBox_code.Text = num.ToString();
+                    code++;
+                    this.textBox_code.Text = code.ToString();
                     this.table_group_kalaTableAdapter.Fill(this.dataSet_daroo.Table_group_kala);
                     this.textBox_name.Clear();
                     this.textBox_name.Focus();
@@ -75,7 +74,6 @@ namespace Daroo.m_sabt
 
         private void button_edit_Click(object sender, EventArgs e)
         {
-            int num2;
             try
             {
                 if (MessageBox.Show("آیا نام گروه ویرایش شود ؟", "توجـــه", MessageBoxButtons.OKCancel) == DialogResult.OK)
@@ -92,14 +90,14 @@ namespace Daroo.m_sabt
                         this.table_group_kalaTableAdapter.UpdateQuery(this.textBox_name.Text, Convert.ToInt32(this.textBox_code.Text), Convert.ToInt32(this.textBox_code.Text));
                         MessageBox.Show("نام گروه با موفقیت ویرایش شد");
                         this.textBox_name.Clear();
-                        int num = 0;
-                        int num3 = this.dataGridView1.Rows.Count;
-                        for(num2 = 0; num2 <= (num3 - 2); num2++)
+                        int code = 0;
+                        int rowCount = this.dataGridView1.Rows.Count;
+                        for (int i = 0; i <= rowCount - 2; i++)
                         {
-                            num = int.Parse(this.dataGridView1.Rows[num2].Cells[0].Value.ToString());
+                            code = int.Parse(this.dataGridView1.Rows[i].Cells[0].Value.ToString());
                         }
-                        num++;
-                        this.textBox_code.Text = num.ToString();
+                        code++;
+                        this.textBox_code.Text = code.ToString();
                         this.table_group_kalaTableAdapter.Fill(this.dataSet_daroo.Table_group_kala);
                         this.textBox_name.Clear();
                         this.textBox_name.Focus();
@@ -114,7 +112,6 @@ namespace Daroo.m_sabt
 
         private void button_sabt_Click(object sender, EventArgs e)
         {
-            int num;
             try
             {
                 if (this.textBox_name.Text == "")
@@ -132,17 +129,17 @@ namespace Daroo.m_sabt
                 // This scan comes after Clear. Clear fires the name filter with empty text, which
                 // reloads every group, so the group just inserted counts as the last row. The scan
                 // also runs when the name was empty and nothing was inserted.
-                int num3 = 0;
-                int num4 = this.dataGridView1.Rows.Count;
-                for(num = 0; num <= (num4 - 2); num++)
+                int code = 0;
+                int rowCount = this.dataGridView1.Rows.Count;
+                for (int i = 0; i <= rowCount - 2; i++)
                 {
-                    num3 = int.Parse(this.dataGridView1.Rows[num].Cells[0].Value.ToString());
+                    code = int.Parse(this.dataGridView1.Rows[i].Cells[0].Value.ToString());
                 }
                 this.textBox_name.Clear();
                 this.textBox_name.Focus();
-                num3++;
-                this.textBox_code.Text = num3.ToString();
-                this.code_group = num3;
+                code++;
+                this.textBox_code.Text = code.ToString();
+                this.code_group = code;
             }
             catch
             {
@@ -188,20 +185,19 @@ namespace Daroo.m_sabt
         {
             try
             {
-                int num;
-                int num2 = 0;
+                int code = 0;
                 // Clear re-runs the name filter with empty text, so the scan below sees every group
                 // and not only those matching a picked name.
                 this.textBox_name.Clear();
                 this.textBox_name.Focus();
-                int num3 = this.dataGridView1.Rows.Count;
-                for(num = 0; num <= (num3 - 2); num++)
+                int rowCount = this.dataGridView1.Rows.Count;
+                for (int i = 0; i <= rowCount - 2; i++)
                 {
-                    num2 = int.Parse(this.dataGridView1.Rows[num].Cells[0].Value.ToString());
+                    code = int.Parse(this.dataGridView1.Rows[i].Cells[0].Value.ToString());
                 }
-                num2++;
-                this.textBox_code.Text = num2.ToString();
-                this.code_group = num2;
+                code++;
+                this.textBox_code.Text = code.ToString();
+                this.code_group = code;
                 this.textBox_name.Clear();
                 this.textBox_name.Focus();
                 this.button_sabt.Enabled = true;
@@ -223,16 +219,15 @@ namespace Daroo.m_sabt
                 // an empty list moves onto its blank row when the first rows arrive and never lists them.
                 this.table_group_kalaTableAdapter.Fill(this.dataSet_daroo.Table_group_kala);
                 this.dataGridView1.DataSource = this.tablegroupkalaBindingSource;
-                int num;
-                int num2 = 0;
-                int num3 = this.dataGridView1.Rows.Count;
-                for(num = 0; num <= (num3 - 2); num++)
+                int code = 0;
+                int rowCount = this.dataGridView1.Rows.Count;
+                for (int i = 0; i <= rowCount - 2; i++)
                 {
-                    num2 = int.Parse(this.dataGridView1.Rows[num].Cells[0].Value.ToString());
+                    code = int.Parse(this.dataGridView1.Rows[i].Cells[0].Value.ToString());
                 }
-                num2++;
-                this.textBox_code.Text = num2.ToString();
-                this.code_group = num2;
+                code++;
+                this.textBox_code.Text = code.ToString();
+                this.code_group = code;
             }
             catch
             {

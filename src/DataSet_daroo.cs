@@ -9,12 +9,12 @@ namespace Daroo
     {
         private DataTable tableTable_group_kala;
 
-        public DataSet_daroo() : base()
+        public DataSet_daroo()
         {
             this.tableTable_group_kala = new DataTable("Table_group_kala");
             this.tableTable_group_kala.Columns.Add("code", typeof(int));
             this.tableTable_group_kala.Columns.Add("name", typeof(string));
-            base.Tables.Add(this.tableTable_group_kala);
+            this.Tables.Add(this.tableTable_group_kala);
         }
 
         public DataTable Table_group_kala

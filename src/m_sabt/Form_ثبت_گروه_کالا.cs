@@ -28,14 +28,14 @@ namespace Daroo.m_sabt
         private BindingSource tablegroupkalaBindingSource;
         private Daroo.DataSet_darooTableAdapters.Table_group_kalaTableAdapter table_group_kalaTableAdapter;
 
-        public Form_ثبت_گروه_کالا() : base()
+        public Form_ثبت_گروه_کالا()
         {
             this.InitializeComponent();
         }
 
         private void button_close_Click(object sender, EventArgs e)
         {
-            base.Close();
+            this.Close();
         }
 
         private void button_del_Click(object sender, EventArgs e)
@@ -120,7 +120,7 @@ namespace Daroo.m_sabt
                 }
                 else
                 {
-                    this.table_group_kalaTableAdapter.InsertQuery(Convert.ToInt32(this.textBox_code.Text), this.textBox_name.Text.ToString().Trim());
+                    this.table_group_kalaTableAdapter.InsertQuery(Convert.ToInt32(this.textBox_code.Text), this.textBox_name.Text.Trim());
                     MessageBox.Show("نام گروه با موفقیط ثبت شد");
                     this.table_group_kalaTableAdapter.Fill(this.dataSet_daroo.Table_group_kala);
                     this.textBox_name.Clear();
@@ -164,7 +164,7 @@ namespace Daroo.m_sabt
                 this.button_edit.Enabled = true;
                 this.textBox_name.Focus();
                 // A blank code switches the form back to new-entry mode.
-                if (this.textBox_code.Text.Trim().ToString() == "")
+                if (this.textBox_code.Text.Trim() == "")
                 {
                     this.button_new_Click(sender, e);
                 }
@@ -296,7 +296,7 @@ namespace Daroo.m_sabt
             ((ISupportInitialize)this.dataGridView1).BeginInit();
             ((ISupportInitialize)this.tablegroupkalaBindingSource).BeginInit();
             this.dataSet_daroo.BeginInit();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.label_code.AutoSize = true;
             this.label_code.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.label_code.Location = new Point(0x156, 0x16);
@@ -389,9 +389,7 @@ namespace Daroo.m_sabt
             this.button_sabt.Text = "ثبت";
             this.button_sabt.UseVisualStyleBackColor = true;
             this.button_sabt.Click += new EventHandler(this.button_sabt_Click);
-            DataGridViewColumnCollection columns = this.dataGridView1.Columns;
-            DataGridViewTextBoxColumn[] dataGridViewColumns = new DataGridViewTextBoxColumn[] { this.codeDataGridViewTextBoxColumn, this.nameDataGridViewTextBoxColumn };
-            columns.AddRange(dataGridViewColumns);
+            this.dataGridView1.Columns.AddRange(new DataGridViewColumn[] { this.codeDataGridViewTextBoxColumn, this.nameDataGridViewTextBoxColumn });
             this.dataGridView1.AutoGenerateColumns = false;
             this.dataGridView1.BackgroundColor = SystemColors.ButtonHighlight;
             this.dataGridView1.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
@@ -425,22 +423,22 @@ namespace Daroo.m_sabt
             this.nameDataGridViewTextBoxColumn.HeaderText = "نام گروه";
             this.nameDataGridViewTextBoxColumn.Name = "nameDataGridViewTextBoxColumn";
             this.nameDataGridViewTextBoxColumn.Width = 320;
-            base.AutoScaleDimensions = new SizeF(6f, 13f);
-            base.AutoScaleMode = AutoScaleMode.Font;
+            this.AutoScaleDimensions = new SizeF(6f, 13f);
+            this.AutoScaleMode = AutoScaleMode.Font;
             this.BackColor = Color.FloralWhite;
-            base.CancelButton = this.button_close;
-            base.ClientSize = new Size(0x1bf, 0x10e);
-            base.Controls.Add(this.groupBox1);
-            base.Name = "Form_ثبت_گروه_کالا";
-            base.StartPosition = FormStartPosition.CenterParent;
+            this.CancelButton = this.button_close;
+            this.ClientSize = new Size(0x1bf, 0x10e);
+            this.Controls.Add(this.groupBox1);
+            this.Name = "Form_ثبت_گروه_کالا";
+            this.StartPosition = FormStartPosition.CenterParent;
             this.Text = "   فرم ثبت گروه دارو";
-            base.Load += new EventHandler(this.Form_ثبت_گروه_کالا_Load);
+            this.Load += new EventHandler(this.Form_ثبت_گروه_کالا_Load);
             this.groupBox1.ResumeLayout(false);
             this.groupBox1.PerformLayout();
             ((ISupportInitialize)this.dataGridView1).EndInit();
             ((ISupportInitialize)this.tablegroupkalaBindingSource).EndInit();
             this.dataSet_daroo.EndInit();
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
     }
 }
